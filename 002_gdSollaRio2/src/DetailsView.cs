@@ -12,7 +12,7 @@ namespace gdSollaRio2
 	using System.Xml;
 	using System.Text;
 	
-	using gdSollaRio2.cards;
+	using static gdSollaRio2.cards;
 	
 	[ComVisible(true), GuidAttribute("DCE5E55F-5868-47d9-B6AF-0983049ECC76")]
 	public class DetailsView : System.Windows.Forms.UserControl

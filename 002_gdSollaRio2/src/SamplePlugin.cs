@@ -13,6 +13,7 @@ using Interop.GoogleDesktopDisplay;
 using JockerSoft.Utils;
 
 using GoogleDesktopDisplay = Interop.GoogleDesktopDisplay;
+using ImageConverter = JockerSoft.Utils.ImageConverter;
 
 using System.Drawing;
 
@@ -27,7 +28,8 @@ namespace gdSollaRio2
 	 * Each gadget uses the same plugin "gdSollaRio2.SamplePlugin".
 	 */
 	[Guid("09222519-ED60-47c7-901F-A97353434AF3")]
-	public class SamplePlugin : GoogleDesktopDisplayPluginHelperClass, IGoogleDesktopDisplayPluginHandler2
+	public class SamplePlugin : GoogleDesktopDisplayPluginHelperClass, IGoogleDesktopDisplayPluginHandler2,
+		IPersistStreamInit, IObjectWithSite, ISpecifyPropertyPages
 	{
 		#region Constants and Statics
 		// Use this for a new installation
@@ -155,9 +157,9 @@ namespace gdSollaRio2
                 isDirty = false;
                 Stream s = Assembly.GetExecutingAssembly().GetManifestResourceStream("gdSollaRio2.plugin.ico");
                 Image sideways = new Icon(s, 16, 16).ToBitmap();
-                // Building the first Icon reads the stream forward; rewinding lets the 32x32 image
-                // be read from the same resource.
-                s.Seek(0L, SeekOrigin.Begin);
+                // Building the first Icon reads the stream forward (and closes it under Mono), so
+                // the 32x32 image is read from a fresh stream of the same resource.
+                s = Assembly.GetExecutingAssembly().GetManifestResourceStream("gdSollaRio2.plugin.ico");
 
 				Image standard = new Icon(s, 32, 32).ToBitmap();
 
@@ -387,8 +389,9 @@ namespace gdSollaRio2
 				// Any failure, including a bad URL or an unreadable image, yields null rather than
 				// an exception.
 				System.Net.WebClient webClient = new System.Net.WebClient();
-				Stream st = webClient.OpenRead(imageUrl);
-				System.Drawing.Image img = Image.FromStream(st);
+				// DownloadData closes the response, so later downloads are not held up waiting for
+				// a free connection; the image keeps its own copy of the bytes.
+				System.Drawing.Image img = Image.FromStream(new MemoryStream(webClient.DownloadData(imageUrl)));
 				return img;
 			}
 			catch

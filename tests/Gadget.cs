@@ -1,0 +1,106 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using gdSollaRio2;
+using Xunit;
+
+// The plugin keeps static state: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the plugin as the host does, with CardServer on a loopback port as the feed, and keeps
+/// the saved criteria in a file of its own that is deleted afterwards.
+/// </summary>
+public class Gadget : IDisposable
+{
+    private static CardServer server;
+    private static int port;
+    protected static readonly string DataFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cards.xml");
+
+    public Gadget()
+    {
+        Settings.FileSettings = Path.Combine(Path.GetTempPath(), "gdSollaRio2-test-" + Guid.NewGuid() + ".settings");
+        if (server == null)
+        {
+            server = new CardServer(DataFile);
+            port = server.Start(0);
+        }
+        WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", port);
+    }
+
+    public void Dispose()
+    {
+        File.Delete(Settings.FileSettings);
+    }
+
+    /// <summary>A feed that does not answer: nothing listens on port 1.</summary>
+    protected static void UseDeadFeed()
+    {
+        WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", 1);
+    }
+
+    protected static void SaveCriteria(params Search.SearchInfo[] criteria)
+    {
+        SamplePlugin.CurrentPage = new Page();
+        SamplePlugin.CurrentPage.SearchInfos = new ArrayList(criteria);
+        SamplePlugin.SaveCurrentCategory();
+    }
+
+    /// <summary>Creates the plugin and runs its timers until the list shows what is awaited.</summary>
+    protected static SamplePlugin Start(Func<SamplePlugin, bool> shown)
+    {
+        SamplePlugin plugin = new SamplePlugin();
+        Pump(() => shown(plugin));
+        return plugin;
+    }
+
+    protected static void LoadFeed()
+    {
+        SamplePlugin.CardsDataset = new cards();
+        SamplePlugin.CardsDataset.ReadXml(DataFile);
+    }
+
+    protected static void Pump(Func<bool> done)
+    {
+        DateTime end = DateTime.Now.AddSeconds(20);
+        while (!done() && DateTime.Now < end)
+        {
+            Application.DoEvents();
+            Thread.Sleep(20);
+        }
+        Assert.True(done(), "timed out");
+    }
+
+    protected static T[] Items<T>(SamplePlugin plugin)
+    {
+        return Array.ConvertAll(Array.FindAll(plugin.ContentItems, item => item is T), item => (T)item);
+    }
+
+    /// <summary>Acts on the next modal dialog of type T from a timer, since the caller waits in it.</summary>
+    protected static void WhenDialogOpens<T>(Action<T> act) where T : Form
+    {
+        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+        timer.Interval = 100;
+        timer.Tick += delegate
+        {
+            foreach (Form form in Application.OpenForms)
+            {
+                if (form is T && form.Visible)
+                {
+                    timer.Stop();
+                    act((T)form);
+                    return;
+                }
+            }
+        };
+        timer.Start();
+    }
+
+    protected static Control Find(Control parent, string name)
+    {
+        return parent.Controls.Find(name, true)[0];
+    }
+}
