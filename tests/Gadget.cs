@@ -57,6 +57,13 @@ public class Gadget : IDisposable
         return plugin;
     }
 
+    /// <summary>Starts with one saved criterion (no field: every card) and waits for the cards.</summary>
+    protected static SamplePlugin StartWith(string field, string operation, string key)
+    {
+        SaveCriteria(new Search.SearchInfo(key, field, Page.GetDbType(field), operation, SortOrder.None));
+        return Start(p => Items<MainContentItem>(p).Length > 0);
+    }
+
     protected static void LoadFeed()
     {
         SamplePlugin.CardsDataset = new cards();

@@ -7,7 +7,7 @@ public class MainPropertyPageTests : Gadget
     [Fact]
     public void ApplySetsTheNumberOfItemsShown()
     {
-        SamplePlugin plugin = Start(p => Items<MessageItem>(p).Length == 2);
+        SamplePlugin plugin = StartWith(null, null, "");
         MainPropertyPage page = new MainPropertyPage();
         IPropertyPage propertyPage = page;
         propertyPage.SetObjects(1, new object[] { plugin });
@@ -18,6 +18,7 @@ public class MainPropertyPageTests : Gadget
         propertyPage.Apply();
 
         Assert.Equal(3, plugin.MaxNumberOfItems);
+        Assert.Equal(5, Items<MainContentItem>(plugin).Length);
         Assert.Equal(1u, propertyPage.IsPageDirty());
     }
 }

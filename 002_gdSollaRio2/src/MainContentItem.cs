@@ -210,7 +210,7 @@ namespace gdSollaRio2
             int dc,
             int width)
         {
-	        bool bSmallMode = (width < 120);
+	        bool bSmallMode = (width < 130);
 
             Graphics g = Graphics.FromHdc((IntPtr)dc);
             float height = 0;

@@ -51,6 +51,7 @@ namespace gdSollaRio2
 		private IGoogleDesktopDisplaySite displaySite;
 		private bool isDirty;
 		private System.Windows.Forms.Timer timerRefreshItems;
+		private System.Windows.Forms.Timer timerUpdateFeed;
 		private bool firstTimeChangeItemsCalled = true;
 		internal GoogleDesktopDisplayTarget display_target;
 		#endregion
@@ -112,7 +113,7 @@ namespace gdSollaRio2
 		#endregion
 		#region Constructors
 		/// <summary>
-		/// mainPlugin must be assigned and both timers created before ResetEverything, which calls
+		/// mainPlugin must be assigned and the timers created before ResetEverything, which calls
 		/// MainPlugin.DownloadCards (starting timerPollDownload) and MainPlugin.Clear.
 		/// </summary>
 		public SamplePlugin()
@@ -128,6 +129,11 @@ namespace gdSollaRio2
 				timerRefreshItems = new System.Windows.Forms.Timer ();
 				timerRefreshItems.Interval = 1000;
 				timerRefreshItems.Tick += new EventHandler(timerRefreshItems_Tick);
+
+				timerUpdateFeed = new System.Windows.Forms.Timer ();
+				timerUpdateFeed.Interval = 60000;
+				timerUpdateFeed.Tick += new EventHandler(timerUpdateFeed_Tick);
+				timerUpdateFeed.Start();
 
 				#endregion
 				ResetEverything();
@@ -257,6 +263,8 @@ namespace gdSollaRio2
 			{ 
 				max_content_items = value;
 				isDirty = true; 
+				// The list is drawn again from the first entry of the page shown.
+				CurrentIndex = CurrentPage.PageIndex * 5;
 				ClearAndAddFreshItems();  
 			}
 		}
@@ -481,7 +489,7 @@ namespace gdSollaRio2
 					sortedTable.Rows.Add(foundRow.ItemArray);
 				}
 
-				orderString = page.SortField + " " + (page.SortOrder == SortOrder.Ascending ? "DESC" : "ASC");
+				orderString = page.SortField + " " + (page.SortOrder == SortOrder.Ascending ? "ASC" : "DESC");
 				foundRows = (cards.cRow[])sortedTable.Select("", orderString) ;
 			}
 			foreach(cards.cRow foundRow in foundRows)
@@ -526,6 +534,8 @@ namespace gdSollaRio2
 				if (System.DateTime.Now.Ticks - CurrentPage.UpdatedAtTicks > (System.Int64)432000000000)
 				{
 					CurrentPage.Elements.Clear();
+					CurrentIndex = CurrentPage.PageIndex * 5;
+					GetCards(CurrentPage);
 					ClearAndAddFreshItems();
 				}
 			}
@@ -614,10 +624,10 @@ namespace gdSollaRio2
 		// Tile is asking whether the plugin needs to save any data
 		public uint IsDirty()
 		{
-			// If we don't know about it or it hasn't changed since saving, it's clean.
-			if (!isDirty) return 0;
-			// Still here, so yes we're dirty.
-			return 1;
+			// If we don't know about it or it hasn't changed since saving, it's clean: S_FALSE.
+			if (!isDirty) return 1;
+			// Still here, so yes we're dirty: S_OK.
+			return 0;
 		}
 
 		// Tile has been created for a new gadget
