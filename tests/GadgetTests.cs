@@ -22,6 +22,7 @@ public class GadgetTests : Gadget
     {
         SamplePlugin plugin = StartWith("t", "=", "0");
         Assert.Equal(3, Items<MainContentItem>(plugin).Length);
+        Assert.StartsWith("Card Atlas's credit card database", plugin.about_text);
         Assert.NotEmpty(Items<PagingItem>(plugin));
         Assert.Null(SamplePlugin.MessageItem);
     }

@@ -75,6 +75,13 @@ public class SearchTests : Gadget
     [Fact]
     public void SetPropertiesFillsACardFromItsRow()
     {
+        // Cards 1, 2 and 11 have images too: each download must leave its connection free.
+        foreach (int id in new[] { 1, 2, 11 })
+        {
+            Page card = new Page();
+            card.SetProperties((cards.cRow)SamplePlugin.CardsDataset.c.Select("i = " + id)[0]);
+            Assert.NotNull(card.Image);
+        }
         Page card4 = new Page();
         card4.SetProperties((cards.cRow)SamplePlugin.CardsDataset.c.Select("i = 4")[0]);
         Assert.Equal("American Express", card4.CardType);
