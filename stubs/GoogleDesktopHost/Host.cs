@@ -255,9 +255,19 @@ public class ItemList : Panel
         {
             tipItem = item;
             GoogleDesktopDisplayContentItemHelperClass helper = item as GoogleDesktopDisplayContentItemHelperClass;
-            toolTip.SetToolTip(this, helper == null ? null : helper.tooltip);
+            if (helper == null || string.IsNullOrEmpty(helper.tooltip))
+                toolTip.Hide(this);
+            else
+                toolTip.Show(helper.tooltip, this, e.X + 12, e.Y + 18);
         }
         base.OnMouseMove(e);
+    }
+
+    protected override void OnMouseLeave(EventArgs e)
+    {
+        tipItem = null;
+        toolTip.Hide(this);
+        base.OnMouseLeave(e);
     }
 
     protected override void OnMouseClick(MouseEventArgs e)
