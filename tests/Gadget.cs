@@ -23,6 +23,11 @@ public class Gadget : IDisposable
     public Gadget()
     {
         Settings.FileSettings = Path.Combine(Path.GetTempPath(), "gdSollaRio2-test-" + Guid.NewGuid() + ".settings");
+        UseCardServer();
+    }
+
+    protected static void UseCardServer()
+    {
         if (server == null)
         {
             server = new CardServer(DataFile);

@@ -42,7 +42,7 @@ public class GadgetTests : Gadget
         SamplePlugin plugin = Start(p => Items<ErrorItem>(p).Length > 0);
         Assert.Equal(0, SamplePlugin.CardsDataset.c.Rows.Count);
 
-        new Gadget();
+        UseCardServer();
         Items<ErrorItem>(plugin)[0].OpenItem();
         Pump(() => !SamplePlugin.ErrorOccurred && Items<MessageItem>(plugin).Length == 1);
         Assert.Equal(13, SamplePlugin.CardsDataset.c.Rows.Count);
