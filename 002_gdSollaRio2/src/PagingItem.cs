@@ -52,7 +52,6 @@ namespace gdSollaRio2
 			page.SortOrder = dlg.SortOrder;
 			page.Elements.Clear();
 			page.PageIndex = 0;
-			SamplePlugin.CurrentIndex = 0;
 			SamplePlugin.GetCards(page);
 			SamplePlugin.SaveCurrentCategory();
 			mainPlugin.ClearAndAddFreshItems();
@@ -61,7 +60,6 @@ namespace gdSollaRio2
 		private void dlg_PageChanged(object sender, int newPage)
 		{
 			SamplePlugin.CurrentPage.PageIndex = newPage;
-			SamplePlugin.CurrentIndex = newPage * 5;
 			mainPlugin.ClearAndAddFreshItems();
 		}
 

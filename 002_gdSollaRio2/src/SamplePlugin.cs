@@ -217,6 +217,8 @@ namespace gdSollaRio2
 			{
 				IGoogleDesktopDisplayPluginHelper my_plugin_helper = this;
 				my_plugin_helper.SetFlags (0, (GoogleDesktopDisplayContentFlags)(GoogleDesktopDisplayContentFlags.DisplayPluginContentDimmed));
+				// Fresh items start from the first entry of the page shown.
+				CurrentIndex = CurrentPage.PageIndex * 5;
 
 				Clear(my_plugin_helper);
 				this.ChangeItems(false);
@@ -263,8 +265,6 @@ namespace gdSollaRio2
 			{ 
 				max_content_items = value;
 				isDirty = true; 
-				// The list is drawn again from the first entry of the page shown.
-				CurrentIndex = CurrentPage.PageIndex * 5;
 				ClearAndAddFreshItems();  
 			}
 		}
@@ -534,7 +534,6 @@ namespace gdSollaRio2
 				if (System.DateTime.Now.Ticks - CurrentPage.UpdatedAtTicks > (System.Int64)432000000000)
 				{
 					CurrentPage.Elements.Clear();
-					CurrentIndex = CurrentPage.PageIndex * 5;
 					GetCards(CurrentPage);
 					ClearAndAddFreshItems();
 				}

@@ -7,7 +7,6 @@ namespace gdSollaRio2
     /// Typed dataset of the card feed: table c holds one row per card, table cardDesc the details
     /// that DetailsView downloads one card at a time. Both read the feed's XML with ReadXml.
     /// </summary>
-    [Serializable]
     public class cards : DataSet
     {
         private cDataTable tableC;
