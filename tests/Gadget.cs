@@ -12,17 +12,19 @@ using Xunit;
 
 /// <summary>
 /// Starts the plugin as the host does, with CardServer on a loopback port as the feed, and keeps
-/// the saved criteria in a file of its own that is deleted afterwards.
+/// the saved criteria in a folder of its own that does not exist yet, as a new user's
+/// application-data folder, and that is deleted afterwards.
 /// </summary>
 public class Gadget : IDisposable
 {
     private static CardServer server;
     private static int port;
     protected static readonly string DataFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cards.xml");
+    private readonly string folder = Path.Combine(Path.GetTempPath(), "gdSollaRio2-test-" + Guid.NewGuid());
 
     public Gadget()
     {
-        Settings.FileSettings = Path.Combine(Path.GetTempPath(), "gdSollaRio2-test-" + Guid.NewGuid() + ".settings");
+        Settings.FileSettings = Path.Combine(folder, "gdSollaRio2.settings");
         UseCardServer();
     }
 
@@ -38,7 +40,8 @@ public class Gadget : IDisposable
 
     public void Dispose()
     {
-        File.Delete(Settings.FileSettings);
+        if (Directory.Exists(folder))
+            Directory.Delete(folder, true);
     }
 
     /// <summary>A feed that does not answer: nothing listens on port 1.</summary>

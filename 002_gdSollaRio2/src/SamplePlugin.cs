@@ -599,6 +599,8 @@ namespace gdSollaRio2
 			// Only the search criteria are stored; InitNew reads them back from the same file.
 			ArrayList searchInfos = CurrentPage.SearchInfos;
 			byte[] arr = Serialization.SerializeObject(searchInfos);
+			// A new user's application-data folder may not exist yet.
+			Directory.CreateDirectory(Path.GetDirectoryName(Settings.FileSettings));
 			FileStream fs = new FileStream(Settings.FileSettings, FileMode.OpenOrCreate, FileAccess.Write);
 			fs.Write(arr, 0, arr.Length);
 			fs.Close();

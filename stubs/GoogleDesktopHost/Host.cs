@@ -66,6 +66,7 @@ public class Host : Form, IGoogleDesktopDisplaySite, IPropertyPageSite
         IPersistStreamInit persist = plugin;
         if (persist.IsDirty() == 0)
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(tileFile));
             using (FileStream stream = File.Create(tileFile))
             {
                 persist.Save(new ComStream(stream), true);
@@ -202,6 +203,9 @@ public class ItemList : Panel
         {
             foreach (object item in plugin.ContentItems)
             {
+                // The sidebar shows at most max_content_items of them, the first ones added.
+                if (plugin.max_content_items > 0 && items.Count == plugin.max_content_items)
+                    break;
                 IGoogleDesktopDisplayContentItemHandler handler = (IGoogleDesktopDisplayContentItemHandler)item;
                 int height;
                 using (LowDC dc = new LowDC(measureGraphics))
