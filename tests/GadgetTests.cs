@@ -62,6 +62,9 @@ public class GadgetTests : Gadget
         Assert.Equal("Apply online", apply.Text);
         Assert.EndsWith("action=go&to=www.firstharbor.example/apply/1", (string)apply.Links[0].LinkData);
         Assert.EndsWith("item_id=1", (string)((LinkLabel)Find(view, "lnkInfo")).Links[0].LinkData);
+
+        view.LoadData(1); // loaded again, the view keeps one apply link
+        Assert.Single(apply.Links);
     }
 
     [Fact]

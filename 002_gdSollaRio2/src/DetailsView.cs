@@ -61,8 +61,9 @@ namespace gdSollaRio2
 				//load descr remotely
 				WebClient c = new WebClient();
 				try {
-					Stream data = c.OpenRead(String.Format("http://www.cardportal.example/Finance/rss/carddetails.php?id={0}", cardId));
-					SamplePlugin.CardsDataset.cardDesc.ReadXml(data);
+					using (Stream data = c.OpenRead(String.Format("http://www.cardportal.example/Finance/rss/carddetails.php?id={0}", cardId))) {
+						SamplePlugin.CardsDataset.cardDesc.ReadXml(data);
+					}
 					descr = (cardDescRow)SamplePlugin.CardsDataset.cardDesc.Rows.Find(cardId);
 					if (descr == null) {
 						throw new XmlException();
@@ -146,7 +147,7 @@ ul li {
 			
 			txtDescription.Visible = false;
 			
-			lnkReviews.Links.Clear();
+			lnkApplicationUrl.Links.Clear();
 			
 			bool apr = false;
 			if (descr.applyUrl != null && descr.applyUrl.Length > 0) {

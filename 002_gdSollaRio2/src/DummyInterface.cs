@@ -78,7 +78,7 @@ namespace gdSollaRio2
     public interface IObjectWithSite
     {
         void SetSite([MarshalAs(UnmanagedType.IUnknown)]object site);
-        void GetPageContainer([Out, MarshalAs(UnmanagedType.IUnknown)] out object site);
+        void GetPageContainer([In] ref Guid riid, [Out, MarshalAs(UnmanagedType.IUnknown)] out object site);
     }
 
     [ComImport]

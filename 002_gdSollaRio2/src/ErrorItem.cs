@@ -111,7 +111,7 @@ namespace gdSollaRio2
 
         public void GetIsTooltipRequired(GoogleDesktopDisplayTarget target, int dc, ref tagRECT bounds, out bool isRequired)
         {
-            isRequired = false;
+            isRequired = isRealError;
         }
     }
 }

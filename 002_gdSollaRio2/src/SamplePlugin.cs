@@ -66,19 +66,20 @@ namespace gdSollaRio2
 		static internal bool ErrorOccurred { get { return !(ErrorItem == null); } }
 
 		#region downloadCardsCallback
-		bool cardsDownloadEnded;
+		volatile bool cardsDownloadEnded;
 		string cardsDownloadMessage;
 		bool cardsDownloadSuccess;
 
 
 		/// <summary>
 		/// Runs on the "downCards" thread, so it only records the result; all display work is left
-		/// to timerPollDownload_Tick on the UI thread.
+		/// to timerPollDownload_Tick on the UI thread. The ended flag is written last, so the timer
+		/// never sees it before the result.
 		/// </summary>
 		private void downloadCardsCallback (bool success, string msg){
-			cardsDownloadEnded = true;
 			cardsDownloadSuccess = success;
 			cardsDownloadMessage = msg;
+			cardsDownloadEnded = true;
 		}
 		private System.Windows.Forms.Timer timerPollDownload;
 		/// <summary>
@@ -601,7 +602,7 @@ namespace gdSollaRio2
 			byte[] arr = Serialization.SerializeObject(searchInfos);
 			// A new user's application-data folder may not exist yet.
 			Directory.CreateDirectory(Path.GetDirectoryName(Settings.FileSettings));
-			FileStream fs = new FileStream(Settings.FileSettings, FileMode.OpenOrCreate, FileAccess.Write);
+			FileStream fs = new FileStream(Settings.FileSettings, FileMode.Create, FileAccess.Write);
 			fs.Write(arr, 0, arr.Length);
 			fs.Close();
 		}
@@ -719,7 +720,7 @@ namespace gdSollaRio2
 			{
 			}
 		}
-		public void GetPageContainer(out object site)
+		public void GetPageContainer(ref Guid riid, out object site)
 		{
 			site = displaySite;
 		}
