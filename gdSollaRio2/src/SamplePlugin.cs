@@ -217,7 +217,7 @@ namespace gdSollaRio2
 			try
 			{
 				IGoogleDesktopDisplayPluginHelper my_plugin_helper = this;
-				my_plugin_helper.SetFlags (0, (GoogleDesktopDisplayContentFlags)(GoogleDesktopDisplayContentFlags.DisplayPluginContentDimmed));
+				my_plugin_helper.SetFlags (0, GoogleDesktopDisplayContentFlags.DisplayPluginContentDimmed);
 				// Fresh items start from the first entry of the page shown.
 				CurrentIndex = CurrentPage.PageIndex * 5;
 
@@ -400,8 +400,7 @@ namespace gdSollaRio2
 				System.Net.WebClient webClient = new System.Net.WebClient();
 				// DownloadData closes the response, so later downloads are not held up waiting for
 				// a free connection; the image keeps its own copy of the bytes.
-				System.Drawing.Image img = Image.FromStream(new MemoryStream(webClient.DownloadData(imageUrl)));
-				return img;
+				return Image.FromStream(new MemoryStream(webClient.DownloadData(imageUrl)));
 			}
 			catch
 			{
@@ -532,7 +531,7 @@ namespace gdSollaRio2
 			if (CurrentPage != null)
 			{
 				// check to see if its time to update the contents
-				if (System.DateTime.Now.Ticks - CurrentPage.UpdatedAtTicks > (System.Int64)432000000000)
+				if (System.DateTime.Now.Ticks - CurrentPage.UpdatedAtTicks > 432000000000)
 				{
 					CurrentPage.Elements.Clear();
 					GetCards(CurrentPage);
@@ -680,7 +679,7 @@ namespace gdSollaRio2
 			MemoryStream ms = new MemoryStream(buf);
 			BinaryReader br = new BinaryReader(ms);
 			int version = br.ReadInt32();
-			if (version == gdSollaRio2.SamplePlugin.dataVersion)
+			if (version == dataVersion)
 			{
 				itemStart = br.ReadInt32();
 			}
