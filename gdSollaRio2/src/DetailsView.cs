@@ -149,24 +149,24 @@ ul li {
 			
 			lnkApplicationUrl.Links.Clear();
 			
-			bool apr = false;
+			bool canApply = false;
 			if (descr.applyUrl != null && descr.applyUrl.Length > 0) {
 				lnkApplicationUrl.Text = "Apply online";
 				lnkApplicationUrl.Links.Add(0, lnkApplicationUrl.Text.Length,
 				                            String.Format("http://www.cardportal.example/Visit/ax.cgi?" +
 				                                          "http://www.cardportal.example/Finance/Secure-Site/send.php?" +
 				                                          "action=go&to={0}", descr.applyUrl));
-				apr = true;
+				canApply = true;
 			} else {
 				lnkApplicationUrl.Text = "";
 			}
 			
 			if (descr.phone != null && descr.phone.Length > 0) {
 				lblPhone.Text = descr.phone;
-				apr = true;
+				canApply = true;
 			}
 
-			if (!apr) {
+			if (!canApply) {
 				lnkApplicationUrl.Text = string.Empty;
 			}
 			

@@ -103,7 +103,7 @@ namespace gdSollaRio2
 						MainPlugin.ChangeItems(false);
 					}else{
 						CreateMessage(cardsDownloadMessage);
-						addGotoParentButton();
+						addPagingItem();
 					}
 				}else{
 					CreateError (cardsDownloadMessage, true);
@@ -231,13 +231,13 @@ namespace gdSollaRio2
 		}
 
 
-		private void addGotoParentButton ()
+		private void addPagingItem ()
 		{
-			PagingItem x = new PagingItem (this);
-            IGoogleDesktopDisplayContentItemHelper temp = x;
-            temp.flags = 0;
-            temp.layout = GoogleDesktopDisplayContentItemLayout.DisplayPluginContentItemLayoutCentered;
-	         AddContentItem(x, GoogleDesktopContentItemDisplayOptions.GoogleDesktopContentItemOpenOnClick);
+			PagingItem pagingItem = new PagingItem (this);
+            IGoogleDesktopDisplayContentItemHelper itemHelper = pagingItem;
+            itemHelper.flags = 0;
+            itemHelper.layout = GoogleDesktopDisplayContentItemLayout.DisplayPluginContentItemLayoutCentered;
+	         AddContentItem(pagingItem, GoogleDesktopContentItemDisplayOptions.GoogleDesktopContentItemOpenOnClick);
 
 		}
 
@@ -301,7 +301,7 @@ namespace gdSollaRio2
 			
 			try
 			{
-				addGotoParentButton();
+				addPagingItem();
 				int temp;
 				IGoogleDesktopDisplayPluginHelper  my_plugin_helper = this;
 				if(firstTime)
@@ -341,15 +341,15 @@ namespace gdSollaRio2
 
 					if(elem is Page){
 
-						MainContentItem helloItem = new MainContentItem(this);
-						my_plugin_Item_helper = helloItem;
+						MainContentItem cardItem = new MainContentItem(this);
+						my_plugin_Item_helper = cardItem;
 						my_plugin_Item_helper.flags = layoutFlags;
 						my_plugin_Item_helper.layout = contentLayout;
 						display_options = GoogleDesktopContentItemDisplayOptions.GoogleDesktopContentItemOpenOnClick;
 						Page _page = (Page) elem;
-						_page.ContentItem = helloItem;
-						helloItem.CategoryDisplayed = _page;
-						my_plugin_helper.AddContentItem(helloItem, display_options);
+						_page.ContentItem = cardItem;
+						cardItem.CategoryDisplayed = _page;
+						my_plugin_helper.AddContentItem(cardItem, display_options);
 						CurrentIndex++;
 						end++;
 					}
@@ -362,11 +362,11 @@ namespace gdSollaRio2
 						firstTimeChangeItemsCalled = false;
 					}else{
 						CreateMessage("No cards match the specified filters");
-						addGotoParentButton();
+						addPagingItem();
 					}
 
 				}else{
-					addGotoParentButton();
+					addPagingItem();
 				}
 
 				if(!refreshOnly){
@@ -494,9 +494,9 @@ namespace gdSollaRio2
 			}
 			foreach(cards.cRow foundRow in foundRows)
 			{
-				Page page2 = new Page ();
-				page2.SetProperties (foundRow);
-				page.Elements.Add (page2);
+				Page card = new Page ();
+				card.SetProperties (foundRow);
+				page.Elements.Add (card);
 			}
 
 			// The timestamp goes on CurrentPage, which timerUpdateFeed_Tick compares, even when
@@ -657,7 +657,7 @@ namespace gdSollaRio2
 					
 					CurrentPage = _page;
 					CreateMessage ("This gadget does not know your preferences for finding cards, please click on 'Select' and store them now.");
-					addGotoParentButton();
+					addPagingItem();
 				}
 				CurrentIndex = 0;
 				
