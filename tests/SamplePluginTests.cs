@@ -8,7 +8,7 @@ using gdSollaRio2;
 using Interop.GoogleDesktopDisplay;
 using Xunit;
 
-public class SlipTests : Gadget
+public class SamplePluginTests : Gadget
 {
     [Fact]
     public void AscendingSortListsTheLowestFirst()
